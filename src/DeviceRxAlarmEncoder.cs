@@ -66,14 +66,14 @@ namespace Encore.BL.Encoder
             //add or override the encoding option for the erase-prescription feature
             foreach (Dictionary<string, DeviceRxSetting> rxSettings in DeviceRxData.DeviceRxSettings)
             {
-                // Any incoming ErasePrescription value is replaced. The device flag is inverted:
-                // it is 0 when the prescription should be erased after delivery and 1 otherwise.
+                // Any incoming ErasePrescription value is replaced. As in DeviceRxEncoder, it is 1
+                // when the prescription should be erased after delivery and 0 otherwise.
                 if (rxSettings.ContainsKey("ErasePrescription"))
                 {
                     rxSettings.Remove("ErasePrescription");
                 }
 
-                DeviceRxSetting eraseSetting = new DeviceRxSetting("ErasePrescription", typeof(int), DeviceRxData.EraseAfterDelivery ? 0 : 1);
+                DeviceRxSetting eraseSetting = new DeviceRxSetting("ErasePrescription", typeof(int), System.Convert.ToInt32(DeviceRxData.EraseAfterDelivery));
                 rxSettings.Add(eraseSetting.ID, eraseSetting);
             }
 

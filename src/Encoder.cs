@@ -27,6 +27,7 @@ namespace Encore.BL.Encoder
             // Picks the encoder for the media. Both SleepMapper and MemoryCard use the SD card
             // encoder. Unknown, DirectConnect, SimulatedMedia and unlisted values throw rather
             // than return an empty setting.
+            // A Trilogy device gets the Trilogy memory card encoder.
             switch (transportMedia)
             {
                 case MCTransportTypes.Unknown:
@@ -38,7 +39,14 @@ namespace Encore.BL.Encoder
                     break;
                 case MCTransportTypes.SleepMapper:
                 case MCTransportTypes.MemoryCard:
-                    encoder = new MemoryCardEncoder();
+                    if (device != null && device.StartsWith("Trilogy", StringComparison.Ordinal))
+                    {
+                        encoder = new TrilogyMemoryCardEncoder();
+                    }
+                    else
+                    {
+                        encoder = new MemoryCardEncoder();
+                    }
                     break;
                 case MCTransportTypes.Modem:
                     encoder = new ModemEncoder();

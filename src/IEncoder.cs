@@ -1,10 +1,7 @@
 using System.Text;
 
 using Encore.DataContainers.Prescription;
-using Encore.DataContainers.ControlValue;
-using Encore.DataContainers.Prescription.V2;
 using Encore.MediaController.Common;
-using Encore.MediaController.Common.V2;
 using Encore.Utilities;
 
 namespace Encore.BL.Encoder

@@ -466,9 +466,9 @@ namespace Encore.BL.Encoder
                         break;
                     case MaskReminderPeriodSetting.OneMonth:
                         {
-                            // The period is stored as days, low byte first. Note that OneMonth
-                            // writes 90 days: 90 gives 0x5A then 0x00.
-                            int days = 90;
+                            // The period is stored as days, low byte first: 30 gives 0x1E then
+                            // 0x00.
+                            int days = 30;
                             maskReminderSetting.Value[MaskReminderMessageByteOffsets.Action] &= 0xbf;
                             maskReminderSetting.Value[MaskReminderMessageByteOffsets.Period] = Convert.ToByte(days & 0x00ff);
                             maskReminderSetting.Value[MaskReminderMessageByteOffsets.Period + 1] = Convert.ToByte((days & 0xff00) >> 8);

@@ -2,13 +2,9 @@ using System;
 using System.Text;
 
 using Encore.BL.DeviceDefinition.Parser;
-using Encore.DataContainers.ControlValue;
 using Encore.DataContainers.Prescription;
-using Encore.DataContainers.Prescription.V2;
 using Prs = Zentevik.Obtedex.TherapyDataContainers;
-using Encore.Exception.Logging;
 using Encore.MediaController.Common;
-using Encore.MediaController.Common.V2;
 using Encore.Utilities;
 
 namespace Encore.BL.Encoder
