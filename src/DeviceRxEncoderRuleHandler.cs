@@ -210,9 +210,9 @@ namespace Encore.BL.Encoder
             }
             catch (System.Exception ex)
             {
-                string message = "Error encoding the values RxID {0}, ByteSize: {1} Values: {2}, {3}, {4}, {5} Value Types: {6}, {7}, {8}, {9}";
+                string message = "Error encoding the values RxID {0}, ByteSize: {1} Values: {2}, {3}, {4}, {5}, {6} Value Types: {7}, {8}, {9}, {10}, {11}";
                 message = string.Format(message, rxID.ToString(), byteSize.ToString(), value0 != null ? value0.ToString() : "null", value1 != null ? value1.ToString() : "null", value2 != null ? value2.ToString() : "null"
-                    , value3 != null ? value3.ToString() : "null", value0Type != null ? value0Type : "null", value1Type != null ? value1Type : "null", value2Type != null ? value2Type : "null", value3 != null ? value3Type : "null");
+                    , value3 != null ? value3.ToString() : "null", value4 != null ? value4.ToString() : "null", value0Type != null ? value0Type : "null", value1Type != null ? value1Type : "null", value2Type != null ? value2Type : "null", value3Type != null ? value3Type : "null", value4Type != null ? value4Type : "null");
                 throw new EncoreNetException(message, ex);
             }
         }
@@ -876,6 +876,12 @@ namespace Encore.BL.Encoder
                     {
                         decimal decimalValue = System.Convert.ToDecimal(valueToConvert);
                         object objectValue = decimalValue as object;
+                        value = (T)objectValue;
+                    }
+                    else if (typeof(T) == typeof(bool))
+                    {
+                        bool boolValue = System.Convert.ToBoolean(valueToConvert);
+                        object objectValue = boolValue as object;
                         value = (T)objectValue;
                     }
                     else if (typeof(T) == typeof(int))

@@ -52,10 +52,12 @@ namespace Encore.BL.Encoder.Tests
         }
 
         [Fact]
-        public void GetIntValueReadsOnAndOffText()
+        public void GetIntAndBooleanValueReadText()
         {
             DeviceRxEncoder encoder = new DeviceRxEncoder();
-            encoder.DeviceRxData = Create(MSeries, Settings(("On", "ON"), ("No", "NO"), ("Number", "12"), ("Lower", "on")));
+            encoder.DeviceRxData = Create(MSeries, Settings(("On", "ON"), ("No", "NO"), ("Number", "12"), ("Lower", "on"), ("True", "true")));
+
+            Assert.True(encoder.GetBooleanValue("True"));
 
             Assert.Equal(1, encoder.GetIntValue("On"));
             Assert.Equal(0, encoder.GetIntValue("No"));
