@@ -40,7 +40,7 @@ namespace Encore.BL.Encoder
             this.DeviceRxData = prescription;
             this.TransportMedia = transportMedia;
             string encodingMedia = transportMedia.ToString();            
-            string encodingMedia2 = string.Empty;
+            string encodingMode = string.Empty;
             // The transport names are mapped to the media id used in the device definition.
             // MemoryCard is looked up as SDCard. Only a modem sets EncodeToModem, which enables
             // the per-rule byte swap.
@@ -48,13 +48,13 @@ namespace Encore.BL.Encoder
             {   
                 // Transports do not match media type so when we get to the device definition pick the proper encoding media type by ID
                 case "SmartCard":
-                    encodingMedia2 = encodingMedia;
+                    encodingMode = encodingMedia;
                     break;
                 case "MemoryCard":
-                    encodingMedia2 = "SDCard";
+                    encodingMode = "SDCard";
                     break;
                 case "Modem":
-                    encodingMedia2 = encodingMedia;
+                    encodingMode = encodingMedia;
                     EncodeToModem = true;
                     break;
                 default:
@@ -86,17 +86,17 @@ namespace Encore.BL.Encoder
             // exist and be strings, or this throws.
             string mode = (string)DeviceRxData.DeviceRxSettings[0]["Mode"].CurrentValue;
             string modeAttribute = (string)DeviceRxData.DeviceRxSettings[0]["ModeAttribute"].CurrentValue;
-            EncodingDefinition definition = DeviceDefinitionUtilities.GetEncodingDefinition(this.GetType(), device, circuit, mode, modeAttribute, encodingMedia2, "PatientAlarms");
+            EncodingDefinition definition = DeviceDefinitionUtilities.GetEncodingDefinition(this.GetType(), device, circuit, mode, modeAttribute, encodingMode, "PatientAlarms");
             
             // Add the encoding blocks to a list in ascending order and pass in so the encoding occurs in the correct order
             List<EncodingBlock> orderedEncodingBlocks = new List<EncodingBlock>();
             // Blocks run in ExecutionOrder from 1 to the block count. A block whose order is
             // outside that range is never run, and blocks that share an order run in list order.
-            for (int task = 1; task <= definition.Blocks.Count; task++)
+            for (int executionOrder = 1; executionOrder <= definition.Blocks.Count; executionOrder++)
             {
                 foreach (EncodingBlock block in definition.Blocks)
                 {
-                    if (block.ExecutionOrder == task)
+                    if (block.ExecutionOrder == executionOrder)
                     {
                         orderedEncodingBlocks.Add(block);
                     }
