@@ -411,8 +411,8 @@ namespace Encore.BL.Encoder
                     {
                         this.CurrentList.Add(Convert.ToByte(position));
                     }
-                    this.CurrentList.Add(Convert.ToByte(byteValue[0]));
-                    this.CurrentList.Add(Convert.ToByte(byteValue[1]));
+                    this.CurrentList.Add(byteValue[0]);
+                    this.CurrentList.Add(byteValue[1]);
                 }
                 else
                 {
@@ -452,8 +452,8 @@ namespace Encore.BL.Encoder
                     {
                         this.CurrentList.Add(Convert.ToByte(position));
                     }
-                    this.CurrentList.Add(Convert.ToByte(byteValue[0]));
-                    this.CurrentList.Add(Convert.ToByte(byteValue[1]));
+                    this.CurrentList.Add(byteValue[0]);
+                    this.CurrentList.Add(byteValue[1]);
                 }
                 else
                 {
@@ -857,8 +857,7 @@ namespace Encore.BL.Encoder
         /// </summary>
         private T GetValue<T>(string settingPropertyName)
         {
-            T value;
-            value = default(T);
+            T value = default(T);
 
             DeviceRxSetting rxSetting = null;
             DeviceRxData.DeviceRxSettings[OrdinalNumberOfRxProcessed].TryGetValue(settingPropertyName, out rxSetting);
@@ -991,7 +990,7 @@ namespace Encore.BL.Encoder
             IList<byte> defaultList = new List<byte>();
             for (int i = 0; i < length; i++)
             {
-                defaultList.Add((byte)0);
+                defaultList.Add(0);
             }
             return defaultList;
         }

@@ -335,8 +335,7 @@ namespace Encore.BL.Encoder
             instantMessageSetting.Type = MediaControllerSettingType.Reserved;
             instantMessageSetting.UseOnce = true;
 
-			String instantMessageText;
-			instantMessageText = deviceRxData.DeviceRxSettings[0][SETTINGS_ATTRIBUTE_INSTANT_MESSAGE_TEXT].CurrentValue as string;
+			String instantMessageText = deviceRxData.DeviceRxSettings[0][SETTINGS_ATTRIBUTE_INSTANT_MESSAGE_TEXT].CurrentValue as string;
 			// Missing text is treated as empty, which gives the 11-byte base packet.
 			if( instantMessageText == null ) instantMessageText = String.Empty;
 			int packetLength = UDF_V2_INSTANTMESSAGE_BASE_PACKET_LENGTH + instantMessageText.Length;
