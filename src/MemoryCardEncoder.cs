@@ -13,7 +13,7 @@ using Zentevik.Obtedex.TherapyDataContainers;
 namespace Encore.BL.Encoder
 {
     /// <summary>
-    /// The person responsible for encoding the settings written to the SD Card.
+    /// The class responsible for encoding the settings written to the SD Card.
     /// </summary>
     internal class MemoryCardEncoder : IEncoder
     {

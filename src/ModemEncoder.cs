@@ -9,7 +9,7 @@ using Encore.Utilities;
 namespace Encore.BL.Encoder
 {
     /// <summary>
-    /// The person responsible for encoding the settings sent through the modem.
+    /// The class responsible for encoding the settings sent through the modem.
     /// </summary>
     internal class ModemEncoder : IEncoder
     {

@@ -9,7 +9,7 @@ using Encore.MediaController.Common;
 namespace Encore.BL.Encoder
 {
     /// <summary>
-    /// The person responsible for encoding the settings written to the SmartCard.
+    /// The class responsible for encoding the settings written to the SmartCard.
     /// </summary>
     internal class SmartCardEncoder : IEncoder
     {
