@@ -354,7 +354,7 @@ namespace Encore.BL.Encoder
             int configurationFamilyContentVersion;
             // The family versions come from the device definition, with a fallback default when
             // the parameter is not listed.
-            FindFamilyInfomration(deviceRxData, CONFIG_PARAMETER_INSTANT_MESSAGE, out configurationFamilyVersion, out configurationFamilyContentVersion);
+            FindFamilyInformation(deviceRxData, CONFIG_PARAMETER_INSTANT_MESSAGE, out configurationFamilyVersion, out configurationFamilyContentVersion);
 
             // The header has to be written before the type byte at offset 7, since the BCC covers
             // only bytes 0 to 5.
@@ -427,7 +427,7 @@ namespace Encore.BL.Encoder
 
             int configurationFamilyVersion;
             int configurationFamilyContentVersion;
-            FindFamilyInfomration(deviceRxData, CONFIG_PARAMETER_MASK_REMINDER, out configurationFamilyVersion, out configurationFamilyContentVersion);
+            FindFamilyInformation(deviceRxData, CONFIG_PARAMETER_MASK_REMINDER, out configurationFamilyVersion, out configurationFamilyContentVersion);
 
             EncodeSetConfigRequestPacketHeader(maskReminderSetting, configurationFamilyVersion, configurationFamilyContentVersion);
 
@@ -517,7 +517,7 @@ namespace Encore.BL.Encoder
             return maskReminderSetting;
         }
 
-        private static void FindFamilyInfomration(DeviceRxData deviceRxData, string configParamater, out int familyVersion, out int familyContextVersion)
+        private static void FindFamilyInformation(DeviceRxData deviceRxData, string configParameter, out int familyVersion, out int familyContentVersion)
         {
             string device = deviceRxData.Device;
             string circuitType = deviceRxData.CircuitType;
@@ -527,18 +527,18 @@ namespace Encore.BL.Encoder
             // its definition.
             IDictionary<string, ConfigurationParamter> supportedConfigurationParameters = DeviceDefinitionUtilities.GetSupportedConfigurationParameterObjects(device, circuitType, mode, modeAttribute);
 
-            ConfigurationParamter configPrameterInformation;
-            if (supportedConfigurationParameters.TryGetValue(configParamater, out configPrameterInformation) == true)
+            ConfigurationParamter configParameterInformation;
+            if (supportedConfigurationParameters.TryGetValue(configParameter, out configParameterInformation) == true)
             {
-                familyVersion = Convert.ToInt32(configPrameterInformation.MajorVersion);
-                familyContextVersion = Convert.ToInt32(configPrameterInformation.MinorVersion);
+                familyVersion = Convert.ToInt32(configParameterInformation.MajorVersion);
+                familyContentVersion = Convert.ToInt32(configParameterInformation.MinorVersion);
             }
             else
             {
                 // Default to known first setting family version.
                 // This could be a problem if there is a newer version of the device that is
                 // not handled yet. Devices this would affect are - WinterP and Bipap Synchrony
-                familyContextVersion = 2;
+                familyContentVersion = 2;
                 familyVersion = 0;
             }
         }

@@ -98,19 +98,19 @@ namespace Encore.BL.Encoder
 
             // Required here: a missing MaskReminderPeriod key throws before any text is checked.
             MaskReminderPeriodSetting maskPeriod = (MaskReminderPeriodSetting)deviceSettings["MaskReminderPeriod"].CurrentValue;
-            string maskRemidnerText = string.Empty;
+            string maskReminderText = string.Empty;
 
             // Check if the text is there.
             if (deviceSettings.ContainsKey("MaskReminderText") == true)
             {
-                maskRemidnerText = (string)deviceSettings["MaskReminderText"].CurrentValue;
+                maskReminderText = (string)deviceSettings["MaskReminderText"].CurrentValue;
             }
 
             // Two fixed bytes, period and text length, come before the text. Example: "Hi" gives a
             // 4-byte payload.
-            int packetLength = 0x02 + (maskRemidnerText != null ? maskRemidnerText.Length : 0);
+            int packetLength = 0x02 + (maskReminderText != null ? maskReminderText.Length : 0);
 
-            if (maskRemidnerText != null && maskRemidnerText.Length <= 255)
+            if (maskReminderText != null && maskReminderText.Length <= 255)
             {
                 encodedSetting.Value = new byte[packetLength];
             }
@@ -121,10 +121,10 @@ namespace Encore.BL.Encoder
 
             // The period is sent as its enum value, not as a count of days as in UDF v2.
             encodedSetting.Value[0] = (byte)maskPeriod;
-            encodedSetting.Value[1] = (byte)maskRemidnerText.Length;
+            encodedSetting.Value[1] = (byte)maskReminderText.Length;
 
             // Finally - write the data bytes.
-            Array.Copy(System.Text.Encoding.ASCII.GetBytes(maskRemidnerText), 0, encodedSetting.Value, 2, maskRemidnerText.Length);
+            Array.Copy(System.Text.Encoding.ASCII.GetBytes(maskReminderText), 0, encodedSetting.Value, 2, maskReminderText.Length);
 
             return encodedSetting;
         }
